@@ -21,6 +21,19 @@ namespace ZalvaNor
         public AboutPro()
         {
             InitializeComponent();
+            ApplicationTitle.Text = AppResources.AboutProAppName;
+            PageTitle.Text = AppResources.AboutProPageName;
+            StackPanel texts = new StackPanel();
+            foreach (string text in new[] { AppResources.AboutProTitle,
+                AppResources.AboutProHeader1, AppResources.AboutProMainBody1, AppResources.AboutProHeader2, AppResources.AboutProMainBody2,
+                AppResources.AboutProHeader3, AppResources.AboutProMainBody3, AppResources.AboutProHeader4, AppResources.AboutProMainBody4,
+                AppResources.AboutProHeader5, AppResources.AboutProHeader6 })
+            {
+                TextBlock block = new TextBlock();
+                block.Text = text;
+                texts.Children.Add(block);
+            }
+            ContentPanel.Children.Add(texts);
         }
 
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)

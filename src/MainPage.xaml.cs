@@ -355,7 +355,7 @@ namespace ZalvaNor
         {
             myToolBox.Vibrate();
 
-            Uri uri = new Uri("/ZalvaNor;component/About.xaml", UriKind.Relative);
+            Uri uri = new Uri("/ZalvaNor;component/AboutPro.xaml", UriKind.Relative);
             NavigationService.Navigate(uri);
         }
 

@@ -21,6 +21,15 @@ namespace ZalvaNor
             InitializeComponent();
 
             ApplicationTitle.Text = AppResources.SettingsAppName;
+            PageTitle.Text = AppResources.SettingsPageName;
+            MobileByDefault.Content = AppResources.SettingsCallByDefault;
+            AutoRefreshContacts.Content = AppResources.SettingsAutoRefresh;
+            ZeroPlus.Content = AppResources.SettingsFirstZeroIsPlus;
+            RusSupport.Content = AppResources.SettingsShowCyrillic;
+            RusTranslit.Content = AppResources.SettingsRussianTransliterate;
+            Vibrate.Content = AppResources.SettingsVibrate;
+            ShowPrefixes.Content = AppResources.SettingsShowPrefixes;
+            RefreshButton.Content = AppResources.SettingsRunRefresh;
 
             MobileByDefault.IsChecked = appSettings.isDefaultMobile;
             AutoRefreshContacts.IsChecked = appSettings.isAutoRefresh;
@@ -56,7 +65,7 @@ namespace ZalvaNor
 
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
         {
-                Uri uri_to_go = new Uri("/ZalvaNor;component/About.xaml", UriKind.Relative);
+                Uri uri_to_go = new Uri("/ZalvaNor;component/AboutPro.xaml", UriKind.Relative);
                 NavigationService.Navigate(uri_to_go);
         }
 
