@@ -47,10 +47,15 @@ namespace Microsoft.Phone
         public static void Deactivate() { Do(() => PhoneApplicationService.Current.Raise("Deactivated")); }
         public static void Activate() { Do(() => PhoneApplicationService.Current.Raise("Activated")); }
 
-        public static void Tap(FrameworkElement target) { Do(() => { Press(target); Release(target, true); }); }
+        public static void Tap(FrameworkElement target)
+        {
+            target = Hit(target);
+            Do(() => { Press(target); Release(target, true); });
+        }
 
         public static void Hold(FrameworkElement target, int milliseconds)
         {
+            target = Hit(target);
             Dispatcher.UI.BeginInvoke(() => Press(target));
             Run(milliseconds);
             Do(() => Release(target, false));
@@ -104,6 +109,13 @@ namespace Microsoft.Phone
         static IEnumerable<FrameworkElement> Up(FrameworkElement e)
         {
             for (; e != null; e = e.Parent) yield return e;
+        }
+
+        /// <summary>The innermost element that a finger on this one touches: its first shown one.</summary>
+        static FrameworkElement Hit(FrameworkElement e)
+        {
+            FrameworkElement inner = e.Kids().FirstOrDefault(k => k.Visibility == Visibility.Visible);
+            return inner == null ? e : Hit(inner);
         }
 
         static void Press(FrameworkElement target)
