@@ -55,7 +55,7 @@ namespace Tests
             Assert.Equal("56", Do("tap del").Split('\n')[1]);
             Type("2345678");
             Do("hold TopPanel 700");
-            Assert.InRange(Typed().Length, 5, 7);
+            Assert.InRange(Typed().Length, 2, 5);
             Do("hold TopPanel 2000");
             Assert.Equal("0", Do("bar zero").Split('\n')[1]);
             Do("tap del");

@@ -60,11 +60,12 @@ namespace Tests
             return page;
         }
 
-        /// <summary>Types through the main page's own TypeButton ('+' is the zero key).</summary>
+        /// <summary>Clears the typed text and types anew through the main page's own TypeButton ('+' is the zero key, '<' delete).</summary>
         protected static string Type(string keys)
         {
             MainPage page = (MainPage)PhoneHost.Find("LayoutRoot").Parent;
-            page.Dispatcher.BeginInvoke(() => { foreach (char ch in keys) page.TypeButton(ch == '+' ? 11 : ch - '0'); });
+            keys = new string('<', MainPage.maxNumberLength) + keys;
+            page.Dispatcher.BeginInvoke(() => { foreach (char ch in keys) page.TypeButton(ch == '+' ? 11 : ch == '<' ? 12 : ch - '0'); });
             PhoneHost.Settle();
             return Typed();
         }
