@@ -12,7 +12,7 @@ namespace ZalvaNor
     /// </summary>
     public class AppSettings
     {
-        public const string fileName = @"settings.dat";
+        const string fileName = @"settings.dat";
         static AppSettings m_Settings;
 
         public bool isDefaultMobile = true;
@@ -42,16 +42,8 @@ namespace ZalvaNor
         {
             try
             {
-                List<string> lines = new List<string>();
-                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-                {
-                    if (!store.FileExists(fileName)) return;
-                    using (StreamReader reader = new StreamReader(store.OpenFile(fileName, FileMode.Open)))
-                    {
-                        string line;
-                        while ((line = reader.ReadLine()) != null) lines.Add(line);
-                    }
-                }
+                List<string> lines = ContactsSerializer.ReadLines(fileName);
+                if (lines == null) return;
                 bool[] flags = lines.Take(7).Select(bool.Parse).ToArray();
                 isDefaultMobile = flags[0];
                 isAutoRefresh = flags[1];

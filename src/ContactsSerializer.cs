@@ -42,17 +42,8 @@ namespace ZalvaNor
         {
             try
             {
-                List<string> lines = new List<string>();
-                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-                {
-                    if (!store.FileExists(m_FileName)) return false;
-                    using (StreamReader reader = new StreamReader(store.OpenFile(m_FileName, FileMode.Open)))
-                    {
-                        string line;
-                        while ((line = reader.ReadLine()) != null) lines.Add(line);
-                    }
-                }
-                if (lines.Count == 0 || lines[0] != header) return false;
+                List<string> lines = ReadLines(m_FileName);
+                if (lines == null || lines.Count == 0 || lines[0] != header) return false;
                 ContactsTreeNode root = new ContactsTreeNode();
                 ContactEx[] allContacts = new ContactEx[lines.Count - 1];
                 for (int idx = 0; idx < allContacts.Length; idx++)
@@ -78,6 +69,24 @@ namespace ZalvaNor
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The lines of a file in isolated storage, null when there is no such file.
+        /// </summary>
+        public static List<string> ReadLines(string fileName)
+        {
+            List<string> lines = new List<string>();
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (!store.FileExists(fileName)) return null;
+                using (StreamReader reader = new StreamReader(store.OpenFile(fileName, FileMode.Open)))
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null) lines.Add(line);
+                }
+            }
+            return lines;
         }
     }
 }
