@@ -18,7 +18,6 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
     }
 
     [ContentProperty("Content")]
@@ -71,7 +70,6 @@ namespace System.Windows.Controls
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; } = "";
-        public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
     }
@@ -122,9 +120,8 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; }
-        public IList RemovedItems { get; }
     }
 
     /// <summary>The tree of one XAML element, built once for each item of a list.</summary>
@@ -157,10 +154,8 @@ namespace System.Windows.Controls
             set
             {
                 if (value == m_SelectedIndex) return;
-                object[] removed = m_SelectedIndex >= 0 ? new[] { Items[m_SelectedIndex] } : new object[0];
                 m_SelectedIndex = value;
-                object[] added = value >= 0 ? new[] { Items[value] } : new object[0];
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(removed, added));
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(value >= 0 ? new[] { Items[value] } : new object[0]));
             }
         }
 

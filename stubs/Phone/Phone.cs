@@ -56,13 +56,13 @@ namespace Microsoft.Phone.Controls
                 }
                 catch (Exception ex)
                 {
-                    NavigationFailedEventArgs args = new NavigationFailedEventArgs(source, ex);
+                    NavigationFailedEventArgs args = new NavigationFailedEventArgs();
                     NavigationFailed?.Invoke(this, args);
                     if (args.Handled) return;
                     throw;
                 }
                 if (Content is PhoneApplicationPage current) m_BackStack.Push(current);
-                Show(page, source);
+                Show(page);
             });
             return true;
         }
@@ -71,7 +71,7 @@ namespace Microsoft.Phone.Controls
         {
             if (m_BackStack.Count == 0) throw new InvalidOperationException("Nothing to go back to");
             PhoneApplicationPage page = m_BackStack.Pop();
-            Dispatcher.BeginInvoke(() => Show(page, null));
+            Dispatcher.BeginInvoke(() => Show(page));
         }
 
         /// <summary>The hardware Back key: the page may cancel it; on the first page it closes the app.</summary>
@@ -84,17 +84,17 @@ namespace Microsoft.Phone.Controls
 
         internal void Close()
         {
-            Show(null, null);
+            Show(null);
             PhoneApplicationService.Current.Raise("Closing");
             PhoneHost.Say("app closed");
         }
 
-        void Show(PhoneApplicationPage page, Uri uri)
+        void Show(PhoneApplicationPage page)
         {
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             Content = page;
             if (page != null) page.NavigationService = m_Service;
-            if (page != null) Navigated?.Invoke(this, new NavigationEventArgs(page, uri));
+            if (page != null) Navigated?.Invoke(this, new NavigationEventArgs());
             old?.OnUnloaded();
             page?.OnLoaded();
         }
@@ -165,7 +165,7 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum MarketplaceContentType { Applications, Music }
+    public enum MarketplaceContentType { Applications }
 
     public class PhoneCallTask
     {
@@ -177,8 +177,7 @@ namespace Microsoft.Phone.Tasks
     public class SmsComposeTask
     {
         public string To { get; set; }
-        public string Body { get; set; }
-        public void Show() { PhoneHost.Say("sms to " + To + " " + Body); }
+        public void Show() { PhoneHost.Say("sms to " + To); }
     }
 
     public class EmailComposeTask
@@ -203,7 +202,7 @@ namespace Microsoft.Phone.Tasks
 
 namespace Microsoft.Phone.UserData
 {
-    public enum FilterKind { None, DisplayName, PhoneNumber, EmailAddress }
+    public enum FilterKind { DisplayName }
     public enum PhoneNumberKind { Mobile, Home, Work, Company, Pager, HomeFax, WorkFax }
     public enum EmailAddressKind { Personal, Work, Other }
 
@@ -234,13 +233,8 @@ namespace Microsoft.Phone.UserData
 
     public class ContactsSearchEventArgs : EventArgs
     {
-        public ContactsSearchEventArgs(IEnumerable<Contact> results, string filter, FilterKind kind, object state)
-        {
-            Results = results; Filter = filter; FilterKind = kind; State = state;
-        }
+        public ContactsSearchEventArgs(IEnumerable<Contact> results, object state) { Results = results; State = state; }
         public IEnumerable<Contact> Results { get; }
-        public string Filter { get; }
-        public FilterKind FilterKind { get; }
         public object State { get; }
     }
 
@@ -255,7 +249,7 @@ namespace Microsoft.Phone.UserData
             Contact[] found;
             lock (PhoneHost.AddressBook)
                 found = PhoneHost.AddressBook.Where(c => c.DisplayName.IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0).ToArray();
-            Dispatcher.UI.BeginInvoke(() => SearchCompleted?.Invoke(this, new ContactsSearchEventArgs(found, filter, filterKind, state)));
+            Dispatcher.UI.BeginInvoke(() => SearchCompleted?.Invoke(this, new ContactsSearchEventArgs(found, state)));
         }
     }
 }

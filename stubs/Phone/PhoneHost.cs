@@ -128,7 +128,6 @@ namespace Microsoft.Phone
 
         static void Release(FrameworkElement target, bool tap)
         {
-            foreach (FrameworkElement e in Up(target)) e.OnMouseUp();
             foreach (FrameworkElement e in Up(target)) e.OnMouseLeave();
             if (!tap) return;
             foreach (FrameworkElement e in Up(target)) e.OnTap();

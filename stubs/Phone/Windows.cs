@@ -42,8 +42,7 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { ExceptionObject = ex; Handled = handled; }
-        public Exception ExceptionObject { get; }
+        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { Handled = handled; }
         public bool Handled { get; set; }
     }
 
@@ -58,20 +57,17 @@ namespace System.Windows
         readonly Dictionary<DependencyProperty, object> m_Values = new Dictionary<DependencyProperty, object>();
         public Dispatcher Dispatcher => Dispatcher.UI;
         public void SetValue(DependencyProperty dp, object value) { m_Values[dp] = value; }
-        public object GetValue(DependencyProperty dp) { return m_Values.TryGetValue(dp, out object v) ? v : null; }
     }
 
     public class UIElement : DependencyObject
     {
         public Visibility Visibility { get; set; }
         public event EventHandler<Input.MouseButtonEventArgs> MouseLeftButtonDown;
-        public event EventHandler<Input.MouseButtonEventArgs> MouseLeftButtonUp;
         public event EventHandler<Input.MouseEventArgs> MouseLeave;
         public event EventHandler<Input.GestureEventArgs> Tap;
 
         internal bool IsTouchable => MouseLeftButtonDown != null || Tap != null;
         internal void OnMouseDown() { MouseLeftButtonDown?.Invoke(this, new Input.MouseButtonEventArgs()); }
-        internal void OnMouseUp() { MouseLeftButtonUp?.Invoke(this, new Input.MouseButtonEventArgs()); }
         internal void OnMouseLeave() { MouseLeave?.Invoke(this, new Input.MouseEventArgs()); }
         internal void OnTap() { Tap?.Invoke(this, new Input.GestureEventArgs()); }
     }
@@ -213,18 +209,10 @@ namespace System.Windows.Input
 
 namespace System.Windows.Navigation
 {
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
-        public object Content { get; }
-        public Uri Uri { get; }
-    }
+    public class NavigationEventArgs : EventArgs { }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception ex) { Uri = uri; Exception = ex; }
-        public Uri Uri { get; }
-        public Exception Exception { get; }
         public bool Handled { get; set; }
     }
 
