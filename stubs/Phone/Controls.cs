@@ -159,6 +159,9 @@ namespace System.Windows.Controls
             }
         }
 
+        /// <summary>What a finger on an item does.</summary>
+        internal void Select(ListBoxItem item) { SelectedIndex = Containers.IndexOf(item); }
+
         void Refresh()
         {
             Items.Clear();

@@ -67,8 +67,7 @@ namespace Microsoft.Phone
         public static void Select(string text)
         {
             ListBoxItem item = Up(Find(text)).OfType<ListBoxItem>().FirstOrDefault() ?? throw new ArgumentException(text + " is in no list");
-            ListBox list = (ListBox)item.Parent;
-            Do(() => list.SelectedIndex = list.Containers.IndexOf(item));
+            Do(() => ((ListBox)item.Parent).Select(item));
         }
 
         /// <summary>Clicks the app bar's button or menu item with this text.</summary>
@@ -123,7 +122,7 @@ namespace Microsoft.Phone
             foreach (FrameworkElement e in Up(target)) e.OnMouseDown();
             // The list item under the finger is selected (the innermost list only).
             ListBoxItem item = Up(target).OfType<ListBoxItem>().FirstOrDefault();
-            if (item != null) ((ListBox)item.Parent).SelectedIndex = ((ListBox)item.Parent).Containers.IndexOf(item);
+            if (item != null) ((ListBox)item.Parent).Select(item);
         }
 
         static void Release(FrameworkElement target, bool tap)
