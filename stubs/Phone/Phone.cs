@@ -93,8 +93,11 @@ namespace Microsoft.Phone.Controls
         {
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             Content = page;
-            if (page != null) page.NavigationService = m_Service;
-            if (page != null) Navigated?.Invoke(this, new NavigationEventArgs());
+            if (page != null)
+            {
+                page.NavigationService = m_Service;
+                Navigated?.Invoke(this, new NavigationEventArgs());
+            }
             old?.OnUnloaded();
             page?.OnLoaded();
         }

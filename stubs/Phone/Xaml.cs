@@ -14,6 +14,9 @@ namespace System.Windows
     internal static class Xaml
     {
         static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
+        /// <summary>The default XAML namespace: the stand-in's public System.Windows types by name.</summary>
+        static readonly Collections.Generic.Dictionary<string, Type> s_DefaultTypes = typeof(Xaml).Assembly.GetTypes()
+            .Where(t => t.IsPublic && t.Namespace.StartsWith("System.Windows", StringComparison.Ordinal)).ToDictionary(t => t.Name);
 
         /// <summary>Reads "/Assembly;component/File.xaml", or "/File.xaml" from the app's assembly.</summary>
         internal static XElement Open(Uri uri, out Assembly assembly)
@@ -54,7 +57,7 @@ namespace System.Windows
         {
             string ns = name.NamespaceName;
             if (!ns.StartsWith("clr-namespace:", StringComparison.Ordinal))
-                return typeof(Xaml).Assembly.GetTypes().First(t => t.Name == name.LocalName && t.Namespace.StartsWith("System.Windows", StringComparison.Ordinal));
+                return s_DefaultTypes[name.LocalName];
             string[] parts = ns.Substring("clr-namespace:".Length).Split(';');
             Assembly assembly = parts.Length > 1 ? Assembly.Load(parts[1].Substring("assembly=".Length)) : component.GetType().Assembly;
             return assembly.GetType(parts[0] + "." + name.LocalName, true);
