@@ -12,7 +12,7 @@ namespace ZalvaNor.Example
 {
     public static class Host
     {
-        const string Help = "commands: tap X | hold X MS | select TEXT | type BOX TEXT | bar TEXT | back | deactivate | activate | wait MS\n"
+        const string Help = "commands: tap X | hold X MS | select TEXT | type BOX [TEXT] | bar TEXT | back | deactivate | activate | wait MS\n"
             + "X is an element's name (Name#2 for the second), or the text it shows";
 
         public static void Main(string[] args)
@@ -76,7 +76,7 @@ namespace ZalvaNor.Example
                 case "tap": PhoneHost.Tap(PhoneHost.Find(arg)); break;
                 case "hold": PhoneHost.Hold(PhoneHost.Find(arg.Substring(0, space)), int.Parse(arg.Substring(space + 1))); break;
                 case "select": PhoneHost.Select(arg); break;
-                case "type": PhoneHost.Type((TextBox)PhoneHost.Find(arg.Split(' ')[0]), arg.Substring(arg.IndexOf(' ') + 1)); break;
+                case "type": PhoneHost.Type((TextBox)PhoneHost.Find(arg.Split(' ')[0]), arg.Substring(arg.Contains(' ') ? arg.IndexOf(' ') + 1 : arg.Length)); break;
                 case "bar": PhoneHost.ClickBar(arg); break;
                 case "back": PhoneHost.Back(); break;
                 case "deactivate": PhoneHost.Deactivate(); break;

@@ -143,6 +143,7 @@ namespace Tests
             Assert.Contains("[ ] Call mobile number by default", page);
             Assert.Contains("[x] Show Cyrillic letters\n<Rectangle#4>\n[x] Find Cyrillic names by Latin letters\n[x] Vibrate on keys", page);
             Assert.Contains("Prefix2: [+7 812]", page);
+            Assert.Contains("Prefix2: []", Do("type Prefix2"));
 
             PhoneHost.AddressBook.Add(Person("Xavier Young", "123"));
             Assert.Contains("== Settings", Do("tap refresh contacts"));
