@@ -26,7 +26,8 @@ namespace ZalvaNor
         public int _path;
         /// <summary>
         /// Setting the path also sets m_Degree to the smallest power of ten not below it, e.g. path
-        /// 52 gives degree 100 and path 0 gives 1; a child's digit is added at that place.
+        /// 52 gives degree 100 and path 0 gives 1; a child's digit is added at that place. A zero
+        /// digit leaves the path as it was, so AddNode sets a subnode's degree from its parent's.
         /// </summary>
         public int m_Path {get{return _path;} set { _path = value; int d = 1; while (d < _path) d *= 10; m_Degree = d;}}
 
@@ -54,6 +55,7 @@ namespace ZalvaNor
                     {
                         node = new ContactsTreeNode();
                         node.m_Path = m_Path + p * m_Degree;
+                        node.m_Degree = m_Degree * 10;
                         m_Nodes[p] = node;
                         // The stored contact's remaining digits are recomputed from its full Path,
                         // because only the full path was stored with it.
@@ -515,6 +517,7 @@ namespace ZalvaNor
         public LinkedList<ContactEx> SearchContacts(int pattern)
         {
             LinkedList<ContactEx> ret = new LinkedList<ContactEx>();
+            GetGlobalTree().SetCurrentSearchPattern(pattern);
             ContactsTreeNode root = GetRootNode();
             root.SearchNodes(ret, pattern);
             return ret;

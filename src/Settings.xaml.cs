@@ -108,8 +108,8 @@ namespace ZalvaNor
             m_Tree.ManualRefreshTree();
             // Polls every 100 ms (0 days, 0 h, 0 min, 0 s, 100 ms).
             m_Timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
-            // The handler is added on every click, so repeated presses attach StopTimer more than
-            // once to the same timer.
+            // Detached first, so repeated presses attach StopTimer to the timer only once.
+            m_Timer.Tick -= new EventHandler(StopTimer);
             m_Timer.Tick += new EventHandler(StopTimer);
             m_Timer.Start();
         }

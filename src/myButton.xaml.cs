@@ -18,7 +18,7 @@ namespace ZalvaNor
         //
         static LinkedList<myButton> m_AllSelf = new LinkedList<myButton>();
         /// <summary>
-        /// This flag is static, so every constructor resets vibration to on for all buttons.
+        /// This flag is static: every constructor sets it from the vibration setting for all buttons.
         /// </summary>
         public static bool doVibrate { get; set; }
 
@@ -57,7 +57,7 @@ namespace ZalvaNor
 			// keypads. Buttons are never removed from this list.
 			m_AllSelf.AddLast(this);
 
-            doVibrate = true;
+            doVibrate = AppSettings.getSettings().isVibrate;
             //
             // настройка таймера
             //

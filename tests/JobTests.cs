@@ -21,6 +21,7 @@ namespace Tests
         [Fact]
         public void KeypadDigitsListEachMatchingContactOnce()
         {
+            new myButton(); // a new keypad button keeps vibration off, as set
             string page = Do("tap 5", "tap 6");
             Assert.StartsWith("== MainPage\n56\n", page);
             Assert.Equal(new[] { "- John Doe", "- Jonas Kowalski" }, Items(page));
@@ -172,7 +173,7 @@ namespace Tests
             ContactsTree next = new ContactsTree();
             PhoneHost.Settle();
             Assert.True(next.isTreeInitiated());
-            ContactsTree.GetGlobalTree().SetCurrentSearchPattern(65);
+            Do("tap 5");
             Assert.Equal(new[] { "John Doe", "Jonas Kowalski" }, next.SearchContacts(65).Select(c => c.DisplayName));
 
             AppSettings.getSettings().isAutoRefresh = true;
