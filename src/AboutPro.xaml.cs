@@ -62,7 +62,7 @@ namespace ZalvaNor
         /// progress bar and leaves the page. m_Timer is never started on this page, so this does
         /// not run here.
         /// </summary>
-        private void StopTimer(object o, EventArgs sender)
+        private void StopTimer(object sender, EventArgs e)
         {
             if (m_Tree.isTreeInitiated())
             {

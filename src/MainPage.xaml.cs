@@ -651,7 +651,7 @@ namespace ZalvaNor
             }
         }
 
-        private void Repeat(object o, EventArgs sender)
+        private void Repeat(object sender, EventArgs e)
         {
             Vibrate();
             TypeButton(12);

@@ -114,7 +114,7 @@ namespace ZalvaNor
             m_Timer.Start();
         }
 
-        private void StopTimer(object o, EventArgs sender)
+        private void StopTimer(object sender, EventArgs e)
         {
             if (m_Tree.isTreeInitiated())
             {

@@ -176,7 +176,7 @@ namespace ZalvaNor
         //
         // реакция на таймер
         //
-        private void Repeat(object o, EventArgs sender)
+        private void Repeat(object sender, EventArgs e)
         {
             Vibrate();
             OnClick();
