@@ -213,7 +213,7 @@ namespace ZalvaNor
             {
                 state = m_isTreeInitiated;
             }
-            catch (Exception e) { string m; m = e.Message; }
+            catch (Exception) { }
             finally 
             {
         	    Monitor.Exit(m_SyncObject);
@@ -227,7 +227,7 @@ namespace ZalvaNor
             {
                 m_isTreeInitiated = state;
             }
-            catch (Exception e) { string m; m = e.Message; }
+            catch (Exception) { }
             finally
             {
                 Monitor.Exit(m_SyncObject);
@@ -246,7 +246,7 @@ namespace ZalvaNor
             {
                 pattern = m_CurrentSearchPattern;
             }
-            catch (Exception e) { string m; m = e.Message; }
+            catch (Exception) { }
             finally
             {
                 Monitor.Exit(m_SyncObject);
@@ -260,7 +260,7 @@ namespace ZalvaNor
             {
                 m_CurrentSearchPattern = pattern;
             }
-            catch (Exception e) { string m; m = e.Message; }
+            catch (Exception) { }
             finally
             {
                 Monitor.Exit(m_SyncObject);
@@ -281,7 +281,7 @@ namespace ZalvaNor
                 {
                     node = m_Root;
                 }
-                catch (Exception e) { string m; m = e.Message; }
+                catch (Exception) { }
                 finally
                 {
                     Monitor.Exit(m_Root);
@@ -302,7 +302,7 @@ namespace ZalvaNor
                     m_Root = node;
                     m_AllContactsArray = allContacts;
                 }
-                catch (Exception e) { string m; m = e.Message; }
+                catch (Exception) { }
                 finally
                 {
                     Monitor.Exit(lockNode);
@@ -374,14 +374,12 @@ namespace ZalvaNor
 
         public void ManualRefreshTree()
         {
-            int threadid = Thread.CurrentThread.ManagedThreadId;
             m_AsynchStart = new myTimer();
             Thread thread1 = new Thread(RunRefreshTree);
             thread1.Start();
         }
         public void RunRefreshTree()
         {
-            int threadid = Thread.CurrentThread.ManagedThreadId;
             m_Contacts.SearchAsync(String.Empty, FilterKind.DisplayName, "ContactsTree");
         }
 
@@ -391,11 +389,6 @@ namespace ZalvaNor
         /// </summary>
         private void Contacts_SearchCompleted(object sender, ContactsSearchEventArgs e)
         {
-            int threadid = Thread.CurrentThread.ManagedThreadId;
-            string token = e.State.ToString();
-            int toklen = token.Length;
-            int elen;
-            elen = e.Results.Count();
             int ii;
 
             myTimer t0 = new myTimer();
@@ -453,7 +446,6 @@ namespace ZalvaNor
         // асинхронно телефонный поиск по паттерну
         public void AsynchSearchContacts(int pattern, MainPage mp)
         {
-            int threadid = Thread.CurrentThread.ManagedThreadId;
             Thread thread1 = new Thread(() => { this.SearchContacts(pattern, mp); });
             // The pattern is set before the thread starts, so any older search sees the change and
             // aborts.
@@ -463,11 +455,9 @@ namespace ZalvaNor
 
         public static bool doAbort(int pattern)
         {
-            bool state;
             ContactsTree tree = GetGlobalTree();
             int currentPattern = tree.GetCurrentSearchPattern();
-            state = currentPattern != pattern;
-            return  state;
+            return currentPattern != pattern;
         }
 
 
@@ -476,7 +466,6 @@ namespace ZalvaNor
         //
         public void SearchContacts(int pattern, MainPage mp)
         {
-            int threadid = Thread.CurrentThread.ManagedThreadId;
             //
             try
             {
