@@ -199,7 +199,7 @@ namespace ZalvaNor
             StringBuilder sb = new StringBuilder(26);
             string Prefix;
             string[] prefixes = { "810", "+", "00" };
-            string[] suffixes = { "8", "0" };
+            string[] trunkPrefixes = { "8", "0" };
             Len = 0;
             phoneNum = FilterNumbers(phoneNum);
             try
@@ -226,9 +226,9 @@ namespace ZalvaNor
                 {
                     // Trunk prefix "8" is recognised only with Russian support. Otherwise only "0"
                     // is.
-                    for (i = m_Settings.isRussiaSupported ? 0 : 1; i < suffixes.Length; i++)
+                    for (i = m_Settings.isRussiaSupported ? 0 : 1; i < trunkPrefixes.Length; i++)
                     {
-                        Prefix = suffixes[i];
+                        Prefix = trunkPrefixes[i];
                         if (phoneNum.IndexOf(Prefix) == 0)
                         {
                             trimLeft = Prefix.Length;
@@ -444,20 +444,20 @@ namespace ZalvaNor
         /// </summary>
         public Style GetStyle(string styleName)
         {
-            Style T;
+            Style style;
             try
             {
-                T = this.Resources[styleName] as Style;
-                if (T == null)
+                style = this.Resources[styleName] as Style;
+                if (style == null)
                 {
-                    T = Application.Current.Resources[styleName] as Style;
+                    style = Application.Current.Resources[styleName] as Style;
                 }
             }
             catch
             {
                 return null;
             }
-            return T;
+            return style;
         }
 
         //Adding new ad control to a grid
@@ -591,20 +591,19 @@ namespace ZalvaNor
             {
                 if (e.AddedItems.Count > 0)
                 {
-                    ContactPhoneNumber email = null;
                     Vibrate();
-                    email = (ContactPhoneNumber)e.AddedItems[0];
-                    if (email != null)
+                    ContactPhoneNumber phone = (ContactPhoneNumber)e.AddedItems[0];
+                    if (phone != null)
                     {
                         // m_isSMS is set by whichever of the call and SMS buttons was pressed
                         // last.
                         if (!m_isSMS)
                         {
-                            myToolBox.CallPhone(m_CurrentOneContact + " (" + email.Kind.ToString() + ")", email.PhoneNumber);
+                            myToolBox.CallPhone(m_CurrentOneContact + " (" + phone.Kind.ToString() + ")", phone.PhoneNumber);
                         }
                         else
                         {
-                            myToolBox.SendSms(email.PhoneNumber);
+                            myToolBox.SendSms(phone.PhoneNumber);
                         }
                     }
                 }
@@ -629,9 +628,8 @@ namespace ZalvaNor
             {
                 if (e.AddedItems.Count > 0)
                 {
-                    ContactEmailAddress email = null;
                     Vibrate();
-                    email = (ContactEmailAddress)e.AddedItems[0];
+                    ContactEmailAddress email = (ContactEmailAddress)e.AddedItems[0];
                     if (email != null)
                     {
                         myToolBox.SendEmail(email.EmailAddress);
