@@ -34,8 +34,7 @@ namespace ZalvaNor
 
         public string getKind()
         {
-            string kind = "";
-            kind = 
+            return
                 (_Kind == Mobile)
                 ? "(Mobile)"
                 : (_Kind == Company)
@@ -51,7 +50,6 @@ namespace ZalvaNor
                                     : (_Kind == Pager)
                                     ? "(Pager)"
                                     : "";
-            return kind;
         }
     }
 
@@ -73,14 +71,12 @@ namespace ZalvaNor
 
         public string getKind()
         {
-            string kind = "";
-            kind =
+            return
                 (_Kind == Personal)
                 ? "(Personal)"
                 : (_Kind == Work)
                     ? "(Work)"
                     : "";
-            return kind;
         }
     }
     public class CompanyEx

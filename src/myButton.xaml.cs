@@ -125,7 +125,7 @@ namespace ZalvaNor
             if (m_Timer == null)
             {
                 m_Timer = new DispatcherTimer();
-                m_Timer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+                m_Timer.Interval = new TimeSpan(0, 0, 0, 0, m_Interval);
                 m_Timer.Tick += new EventHandler(Repeat);
             }
         	Press();
@@ -167,9 +167,8 @@ namespace ZalvaNor
         {
             if (doVibrate)
             {
-                VibrateController x = VibrateController.Default;
                 // The vibration is a 10 ms tap per press or repeat tick.
-                x.Start(TimeSpan.FromMilliseconds(10));
+                VibrateController.Default.Start(TimeSpan.FromMilliseconds(10));
             }
         }
 
